@@ -15,9 +15,8 @@ namespace ConsoleApp1
         # region Reading multiple lines
         public static System.Collections.Generic.IEnumerable<string> ReadMultiLines (int limit = 100) {
             try {
-                // File.ReadLines is lazy, so the file is opened and the Skip and Take run only
-                // when the result is enumerated. Each call reads again from the first line, and
-                // file errors surface at enumeration rather than in this try.
+                // File.ReadLines opens the file here but reads it lazily, so the Skip and Take run
+                // only when the result is enumerated. Each call reads again from the first line.
                 var retVal = System.IO.File.ReadLines(_filePath, _encoding).Skip(_currentLine).Take(limit);
                 // Skip has already captured the old offset, so advancing here moves the next call
                 // on by one batch, e.g. 0, 100000, 200000.
@@ -26,7 +25,7 @@ namespace ConsoleApp1
 
                 return retVal;
             } catch (Exception) {
-                return null;
+                throw;
             }
         }
         #endregion
@@ -37,7 +36,7 @@ namespace ConsoleApp1
             int index = 0;
             while (true)
             {
-                stopWatch.Restart();
+                stopWatch.Start();
                 var buffer = ReadMultiLines(100000);
                 var bufferEnumerator = buffer.GetEnumerator();
                 // Count enumerates the sequence separately from bufferEnumerator, so each batch is

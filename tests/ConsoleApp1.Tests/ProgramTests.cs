@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -47,11 +48,16 @@ namespace ConsoleApp1.Tests
         public void Function1ReadsBatchesUntilTheLastLine()
         {
             WriteInput(Lines(150000));
+            var watch = Stopwatch.StartNew();
             var output = RunFunction1();
+            watch.Stop();
             Assert.Equal(3, output.Length);
             Assert.Equal("0已读取完100000行", output[0]);
             Assert.Equal("1已读取完100000行", output[1]);
             Assert.StartsWith("2已读取到最后一行！", output[2]);
+            // The printed time covers every batch, not only the last, empty pass.
+            var seconds = double.Parse(output[2].Split(':')[1].Split(' ')[0]);
+            Assert.True(seconds * 1000 >= watch.ElapsedMilliseconds / 2, output[2] + " of " + watch.ElapsedMilliseconds + " ms");
         }
 
         [Fact]
